@@ -111,7 +111,7 @@ namespace WatchBrowser
             areaInfo.Url = wvcore.Source.ToString();
 
             //処理待ちかだめであればここで終了(遷移完了イベントの発生がイマイチ酷いので・・・)
-            if (areaInfo.WebStatus == EnmWebStatus.Null || wvcore.Source.ToString() == "about:blank")
+            if (areaInfo.WebStatus == EnmWebStatus.NoInialize || wvcore.Source.ToString() == "about:blank")
             {
                 areaInfo.WebStatus = EnmWebStatus.Idle;
                 return;
@@ -403,7 +403,7 @@ namespace WatchBrowser
                             return;
                         }
                         // Areas are checked one at a time, in tab order then area order.
-                        await WatchCheck(tmpTabInfo.TabType, tmpAreaInfo);
+                        await AddWatchActionAsync(tmpAreaInfo, tmpTabInfo.TabType);
                     }
                 }
                 return;
@@ -447,13 +447,13 @@ namespace WatchBrowser
                                 break;
                             }
                             //監視中でなければ何もしない
-                            else if (areaInfo.Watch == false)
+                            else if (areaInfo.WatchInfoObject.IsWatch == false)
                             {
                                 break;
                             }
 
                             //サーバーサイドの監視用検索エンジンは負荷が大きいので短時間での操作を避ける
-                            else if (watchObject.LastWatchStartDate.AddSeconds(watchObject.WatchSpan) > DateTime.Now)
+                            else if (watchObject.NextWatchTiming > DateTime.Now)
                             {
                                 break;
                             }
@@ -462,7 +462,7 @@ namespace WatchBrowser
                             else if (string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false && WatchInfo_MercariSearch.UrlIsValidCheck(areaInfo.WebView.Source.ToString()) == false)
                             {
                                 areaInfo.WebView.Controls["pnlButtonList"].Visible = false;
-                                areaInfo.WebView.NavigateRestore(areaInfo.LastSearchResultUrl);
+                                areaInfo.WebView.CoreWebView2.Navigate(areaInfo.LastSearchResultUrl);
                                 // The status must be set before control returns to the message
                                 // loop, because the completion handler decides what to do from it.
                                 areaInfo.WebStatus = EnmWebStatus.Restoreing;
@@ -475,8 +475,8 @@ namespace WatchBrowser
                                 areaInfo.WebStatus = EnmWebStatus.WatchEndWaiting;
                                 // Prefers the last valid results page the user reached, and falls
                                 // back to the configured watch URL.
-                                var url = string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false ? areaInfo.LastSearchResultUrl : watchObject.Url;
-                                areaInfo.WebView.Navigate(url);
+                                var url = string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false ? areaInfo.LastSearchResultUrl : areaInfo.Url;
+                                areaInfo.WebView.CoreWebView2.Navigate(url);
                             }
                         }
                         break;
@@ -489,13 +489,13 @@ namespace WatchBrowser
                                 break;
                             }
                             //監視中でなければ何もしない
-                            else if (areaInfo.Watch == false)
+                            else if (areaInfo.WatchInfoObject.IsWatch == false)
                             {
                                 break;
                             }
 
                             //サーバーサイドの監視用検索エンジンは負荷が大きいので短時間での操作を避ける
-                            else if (watchObject.LastWatchStartDate.AddSeconds(watchObject.WatchSpan) > DateTime.Now)
+                            else if (watchObject.NextWatchTiming > DateTime.Now)
                             {
                                 break;
                             }
@@ -504,7 +504,7 @@ namespace WatchBrowser
                             else if (string.IsNullOrEmpty(watchObject.LastFollowUrl) == false && WatchInfo_MercariFollow.UrlIsValidCheck(areaInfo.WebView.Source.ToString()) == false)
                             {
                                 areaInfo.WebView.Controls["pnlButtonList"].Visible = false;
-                                areaInfo.WebView.NavigateRestore(watchObject.LastFollowUrl);
+                                areaInfo.WebView.CoreWebView2.Navigate(watchObject.LastFollowUrl);
                                 areaInfo.WebStatus = EnmWebStatus.Restoreing;
                             }
                             else
@@ -513,7 +513,7 @@ namespace WatchBrowser
                                 areaInfo.WebStatus = EnmWebStatus.WatchEndWaiting;
                                 // Follow pages always reload the configured URL. LastFollowUrl is
                                 // used only to restore a view that has wandered off.
-                                areaInfo.WebView.Navigate(watchObject.Url);
+                                areaInfo.WebView.CoreWebView2.Navigate(areaInfo.Url);
                             }
                         }
                         break;
@@ -526,13 +526,13 @@ namespace WatchBrowser
                                 break;
                             }
                             //監視中でなければ何もしない
-                            else if (areaInfo.Watch == false)
+                            else if (areaInfo.WatchInfoObject.IsWatch == false)
                             {
                                 break;
                             }
 
                             //サーバーサイドの監視用検索エンジンは負荷が大きいので短時間での操作を避ける
-                            else if (watchObject.LastWatchStartDate.AddSeconds(watchObject.WatchSpan) > DateTime.Now)
+                            else if (watchObject.NextWatchTiming > DateTime.Now)
                             {
                                 break;
                             }
@@ -541,15 +541,15 @@ namespace WatchBrowser
                             else if (string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false && WatchInfo_PayPayFurimaSearch.UrlIsValidCheck(areaInfo.WebView.Source.ToString()) == false)
                             {
                                 areaInfo.WebView.Controls["pnlButtonList"].Visible = false;
-                                areaInfo.WebView.NavigateRestore(areaInfo.LastSearchResultUrl);
+                                areaInfo.WebView.CoreWebView2.Navigate(areaInfo.LastSearchResultUrl);
                                 areaInfo.WebStatus = EnmWebStatus.Restoreing;
                             }
                             else
                             {
                                 areaInfo.WebView.Controls["pnlButtonList"].Visible = false;
                                 areaInfo.WebStatus = EnmWebStatus.WatchEndWaiting;
-                                var url = string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false ? areaInfo.LastSearchResultUrl : watchObject.Url;
-                                areaInfo.WebView.Navigate(url);
+                                var url = string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false ? areaInfo.LastSearchResultUrl : areaInfo.Url;
+                                areaInfo.WebView.CoreWebView2.Navigate(url);
                             }
                         }
                         break;
@@ -562,13 +562,13 @@ namespace WatchBrowser
                                 break;
                             }
                             //監視中でなければ何もしない
-                            else if (areaInfo.Watch == false)
+                            else if (areaInfo.WatchInfoObject.IsWatch == false)
                             {
                                 break;
                             }
                             
                             //サーバーサイドの監視用検索エンジンは負荷が大きいので短時間での操作を避ける
-                            else if (watchObject.LastWatchStartDate.AddSeconds(watchObject.WatchSpan) > DateTime.Now)
+                            else if (watchObject.NextWatchTiming > DateTime.Now)
                             {
                                 break;
                             }
@@ -577,15 +577,15 @@ namespace WatchBrowser
                             else if (string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false && WatchInfo_RakumaSearch.UrlIsValidCheck(areaInfo.WebView.Source.ToString()) == false)
                             {
                                 areaInfo.WebView.Controls["pnlButtonList"].Visible = false;
-                                areaInfo.WebView.NavigateRestore(areaInfo.LastSearchResultUrl);
+                                areaInfo.WebView.CoreWebView2.Navigate(areaInfo.LastSearchResultUrl);
                                 areaInfo.WebStatus = EnmWebStatus.Restoreing;
                             }
                             else
                             {
                                 areaInfo.WebView.Controls["pnlButtonList"].Visible = false;
                                 areaInfo.WebStatus = EnmWebStatus.WatchEndWaiting;
-                                var url = string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false ? areaInfo.LastSearchResultUrl : watchObject.Url;
-                                areaInfo.WebView.Navigate(url);
+                                var url = string.IsNullOrEmpty(areaInfo.LastSearchResultUrl) == false ? areaInfo.LastSearchResultUrl : areaInfo.Url;
+                                areaInfo.WebView.CoreWebView2.Navigate(url);
                             }
                         }
                         break;

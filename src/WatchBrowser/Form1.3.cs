@@ -57,7 +57,7 @@ namespace WatchBrowser
 
       await Task.Delay(500);
 
-      var js = FileSystem.ResourceManager.GetText("JS", jsFile);
+      var js = Common.FileSystem.ResourceManager.GetText("JS", jsFile);
 
       var jsonString = "";
 

@@ -8,9 +8,7 @@ using System.Windows.Forms;
 using Microsoft.Toolkit.Uwp.Notifications;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Win32;
-using static WatchBrowser.Common;
-using static WatchBrowser.Model;
-using static WatchBrowser.WebAction;
+using WatchBrowser.Model;
 using System.Runtime.CompilerServices;
 
 namespace WatchBrowser

@@ -45,7 +45,7 @@ namespace WatchBrowser
                                 // "url" throws and lands in the catch.
                                 case "url":
                                     // URL 登録
-                                    _webView2.Navigate(result["url"]);
+                                    _webView2.Navigate((string)result["url"]);
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -56,7 +56,7 @@ namespace WatchBrowser
                                 // first.
                                 case "keyword":
                                     // キーワード 登録
-                                    _webView2.Navigate("https://jp.mercari.com/search?keyword=" + HttpUtility.UrlEncode(result["keyword"]) + "&order=desc&sort=created_time");
+                                    _webView2.Navigate("https://jp.mercari.com/search?keyword=" + HttpUtility.UrlEncode((string)result["keyword"]) + "&order=desc&sort=created_time");
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -71,7 +71,7 @@ namespace WatchBrowser
                             {
                                 case "url":
                                     // URL 登録
-                                    _webView2.Navigate(result["url"]);
+                                    _webView2.Navigate((string)result["url"]);
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -84,7 +84,7 @@ namespace WatchBrowser
                             {
                                 case "url":
                                     // URL 登録
-                                    _webView2.Navigate(result["url"]);
+                                    _webView2.Navigate((string)result["url"]);
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -94,7 +94,7 @@ namespace WatchBrowser
                                 // it must be encoded to keep slashes and spaces out of the path.
                                 case "keyword":
                                     // キーワード 登録
-                                    _webView2.Navigate("https://paypayfleamarket.yahoo.co.jp/search/" + HttpUtility.UrlEncode(result["keyword"]) + "?sort=openTime&order=desc");
+                                    _webView2.Navigate("https://paypayfleamarket.yahoo.co.jp/search/" + HttpUtility.UrlEncode((string)result["keyword"]) + "?sort=openTime&order=desc");
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -107,7 +107,7 @@ namespace WatchBrowser
                             {
                                 case "url":
                                     // URL 登録
-                                    _webView2.Navigate(result["url"]);
+                                    _webView2.Navigate((string)result["url"]);
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -115,7 +115,7 @@ namespace WatchBrowser
 
                                 case "keyword":
                                     // キーワード 登録
-                                    _webView2.Navigate("https://fril.jp/s?query=" + HttpUtility.UrlEncode(result["keyword"]) + "&sort=created_at&order=desc");
+                                    _webView2.Navigate("https://fril.jp/s?query=" + HttpUtility.UrlEncode((string)result["keyword"]) + "&sort=created_at&order=desc");
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -130,7 +130,7 @@ namespace WatchBrowser
                             {
                                 case "url":
                                     // URL 登録
-                                    _webView2.Navigate(result["url"]);
+                                    _webView2.Navigate((string)result["url"]);
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;
@@ -138,7 +138,7 @@ namespace WatchBrowser
 
                                 case "keyword":
                                     // キーワード 登録
-                                    _webView2.Navigate("https://www.google.com/search?q=" + HttpUtility.UrlEncode(result["keyword"]) + "&order=desc&sort=created_time");
+                                    _webView2.Navigate("https://www.google.com/search?q=" + HttpUtility.UrlEncode((string)result["keyword"]) + "&order=desc&sort=created_time");
 
                                     //ボタンのパネルを表示する
                                     _tabData.GetAreaInfoFromWebViewCore(_webView2).WebView.Controls["pnlButtonList"].Visible = true;

@@ -27,4 +27,16 @@ namespace WatchBrowser
             GC.KeepAlive(myMutex);
         }
     }
+
+    /// <summary>
+    /// .NET 6 以降のプロジェクトで生成されるアプリケーション設定 (net48 用)
+    /// </summary>
+    internal static class ApplicationConfiguration
+    {
+        public static void Initialize()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+        }
+    }
 }

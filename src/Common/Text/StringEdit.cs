@@ -1,6 +1,6 @@
 namespace Common.Text
 {
-    class StringEdit
+    static class StringEdit
     {
         /// <summary>
         /// 特定の文字から右を削除する
@@ -8,7 +8,7 @@ namespace Common.Text
         /// <param name="str"></param>
         /// <param name="removeStr"></param>
         /// <returns></returns>
-        public static string RemoveRight(string str, string removeStr)
+        public static string RemoveRight(this string str, string removeStr)
         {
             // Uses the first occurrence. An empty removeStr matches at 0 and yields an empty
             // string.

@@ -21,5 +21,9 @@ namespace WatchBrowser.Model
         /// 次回待ち
         /// </summary>
         WatchEndWaiting = 3,
+        /// <summary>
+        /// 監視終了
+        /// </summary>
+        WatchEnd = 4,
     }
 }

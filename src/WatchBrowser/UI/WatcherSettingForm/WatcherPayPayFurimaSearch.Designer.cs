@@ -1,5 +1,3 @@
-using WatchBrowser.Common.Control;
-
 namespace WatchBrowser.UI.WatcherSettingForm
 {
     partial class WatcherPayPayFurimaSearch
