@@ -458,5 +458,40 @@ namespace WatchBrowser
             ((System.ComponentModel.ISupportInitialize)picSettingTabHeader).EndInit();
             ResumeLayout(false);
         }
+
+        private System.ComponentModel.IContainer? components = null;
+        private Panel pnlTabSelect;
+        private PictureBox picAddTab;
+        private Panel pnlBaseTabBody;
+        private Panel pnlSettingTabBody;
+        private Panel panel2;
+        private CheckBox chkNoticeSubWindow;
+        private Label label8;
+        private Label label2;
+        private Label label7;
+        private CheckBox chkNoticeWindowsToast;
+        private TextBox txtLicenseMail;
+        private CheckBox chkNoticeSound;
+        private Label label6;
+        private CheckBox chkNoticeMail;
+        private Label label5;
+        private CheckBox chkNoticeLINE;
+        private Common.Control.NumberTextBox txtWatchListMax;
+        private CheckBox chkNoticeSMS;
+        private Label label4;
+        private Label label3;
+        private Label label1;
+        private Button btnSettingRegist;
+        private Panel pnlWatchListTabBody;
+        private SplitContainer splitContainer1;
+        private Common.Control.Web.WebViewEx webWatchList;
+        private SplitContainer splitContainer2;
+        private Common.Control.Web.WebViewEx webWatchDetail;
+        private Common.Control.Web.WebViewEx webWatchDetail2;
+        private System.Windows.Forms.Timer timWatcher;
+        private Panel panel1;
+        private PictureBox picWatchListTabHeader;
+        private PictureBox picSettingTabHeader;
+        private System.Windows.Forms.Timer timUserDataClear;
     }
 }
