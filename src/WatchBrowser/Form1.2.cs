@@ -45,6 +45,13 @@ namespace WatchBrowser
                                 // UseShellExecute opens the URL with the default browser instead
                                 // of treating it as an executable path.
                                 psi.UseShellExecute = true;
+                                // Mono (Linux) のシェル実行はURLを開けないため、xdg-open に渡す
+                                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                                {
+                                    psi.FileName = "xdg-open";
+                                    psi.Arguments = openUrl;
+                                    psi.UseShellExecute = false;
+                                }
                                 Process.Start(psi);
                             }
                             else

@@ -21,7 +21,10 @@ namespace Common.Notification
 
                 // Toasts from Send have no "url" argument; the indexer throws when one is clicked.
                 string url = args["url"];
-                Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+                // Mono (Linux) のシェル実行はURLを開けないため、xdg-open に渡す
+                Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                    ? new ProcessStartInfo("xdg-open", url) { UseShellExecute = false }
+                    : new ProcessStartInfo(url) { UseShellExecute = true });
 
                 if (deleteImage)
                 {
