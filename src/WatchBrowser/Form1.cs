@@ -35,7 +35,7 @@ namespace WatchBrowser
         // 通知済み商品ID
         private List<string> _noticeProductHistory = new List<string>();
         // トースト通知用の画像取得
-        private HttpClient _httpClientImage = new HttpClient();
+        private System.Net.Http.HttpClient _httpClientImage = new System.Net.Http.HttpClient();
         // トースト通知用の画像フォルダ
         private string _noticeImagePath = Path.GetFullPath("NoticeImage");
 

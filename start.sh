@@ -1,0 +1,11 @@
+#!/usr/bin/env bash
+# Builds, starts the site stand-in and the program on the current DISPLAY (e.g. under Xvfb).
+# The program keeps its setting.json, tabData.dat and NoticeImage/ in run/.
+set -euo pipefail
+cd "$(dirname "$0")"
+bash install.sh
+. stubs/sites/start-server.sh
+trap 'kill $SITES_PID' EXIT
+mkdir -p run
+cd run
+mono ../src/WatchBrowser/bin/Debug/net48/WatchBrowser.exe
