@@ -267,7 +267,7 @@ namespace WatchBrowser
             var areaInfo = ((WatchWebView)btnWatch.Parent.Parent).AreaInfo;
             var tabType = areaInfo.TabInfo.TabType;
 
-            BaseWatcher watcher = tabType switch
+            using BaseWatcher watcher = tabType switch
             {
                 EnmTabType.Mercari_Search => new WatcherMercariSearch(),
                 EnmTabType.Mercari_Follow => new WatcherMercariFollow(),

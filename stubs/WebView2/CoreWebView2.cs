@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Net;
 using System.Runtime.ExceptionServices;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using PuppeteerSharp;
@@ -120,7 +121,8 @@ namespace Microsoft.Web.WebView2.Core
                 var reply = await Task.Run(() => _page.Client.SendAsync("Runtime.evaluate", evaluate));
                 if (reply is { } json && !json.TryGetProperty("exceptionDetails", out _) && json.GetProperty("result").TryGetProperty("value", out var value))
                 {
-                    return value.GetRawText();
+                    // WebView2 gives JSON text with non-ASCII characters as they are; the protocol escapes them
+                    return JsonSerializer.Serialize(value, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
                 }
                 return "null";
             }
