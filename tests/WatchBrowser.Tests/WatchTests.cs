@@ -10,15 +10,15 @@ namespace WatchBrowser.Tests
     /// <summary>The watch jobs: dialogs, watching, notices, the watch list, saving and restoring.</summary>
     public class WatchTests
     {
-        const string MercariSearch = "https://jp.mercari.com/search?keyword=Switch&order=desc&sort=created_time";
+        internal const string MercariSearch = "https://jp.mercari.com/search?keyword=Switch&order=desc&sort=created_time";
 
-        static async Task<string[]> ListNames(Form1 form) => JsonSerializer.Deserialize<string[]>(
+        internal static async Task<string[]> ListNames(Form1 form) => JsonSerializer.Deserialize<string[]>(
             await App.Get<WebViewEx>(form, "webWatchList").ExecuteScriptAsync("Array.from(document.querySelectorAll('#list .item .name')).map(e => e.textContent)"));
 
-        static Button WatchButton(AreaInfo area) => (Button)area.WebView.Controls["pnlButtonList"].Controls["btnWatch"];
+        internal static Button WatchButton(AreaInfo area) => (Button)area.WebView.Controls["pnlButtonList"].Controls["btnWatch"];
 
         /// <summary>Starts the area's watch through its 監視 button and the tab type's dialog.</summary>
-        static async Task StartWatch<T>(AreaInfo area, Action<T> fill = null) where T : BaseWatcher
+        internal static async Task StartWatch<T>(AreaInfo area, Action<T> fill = null) where T : BaseWatcher
         {
             Ui.OnDialog<T>(dialog =>
             {
@@ -30,7 +30,7 @@ namespace WatchBrowser.Tests
         }
 
         /// <summary>Makes the watch due and waits until the timer has run it and the pane is idle again.</summary>
-        static async Task WatchNow(AreaInfo area)
+        internal static async Task WatchNow(AreaInfo area)
         {
             var done = area.WVRemakeCount;
             area.WatchInfoObject.NextWatchTiming = DateTime.Now;
@@ -38,7 +38,7 @@ namespace WatchBrowser.Tests
             await Task.Delay(2000);
         }
 
-        static async Task<AreaInfo> SearchPane(Form1 form, EnmTabType type, string url)
+        internal static async Task<AreaInfo> SearchPane(Form1 form, EnmTabType type, string url)
         {
             var area = (await App.AddTab(form, "監視", type)).AreaInfos[0];
             await App.Open(area, url);
@@ -139,10 +139,15 @@ namespace WatchBrowser.Tests
                 Sites.Add("mercari", "Switch ジャンク", 5000);
                 var newest = Sites.Add("mercari", "Switch 限定 本体", 50000);
                 await WatchNow(area);
+                var toast = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "ToastWindow");
+                var image = Path.Combine(App.Get<string>(form, "_noticeImagePath"), wanted + ".png");
+                Assert.True(File.Exists(image));
+                App.Click(toast);
+                await Ui.Until(() => !File.Exists(image));
+                Assert.Contains("https://jp.mercari.com/item/" + wanted, File.ReadAllText(Environment.GetEnvironmentVariable("XDG_OPEN_LOG")));
                 Assert.Equal(newest, watch.LastItemCode);
                 Assert.Equal(new[] { "Switch 新品 本体" }, await ListNames(form));
-                Assert.Contains(wanted, App.Get<List<string>>(form, "_noticeProductHistory"));
-                Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "ToastWindow" && f.Visible);
+                Assert.Equal("\"9,800円\"", await App.Get<WebViewEx>(form, "webWatchList").ExecuteScriptAsync("document.querySelector('#list .item .price').textContent"));
                 Assert.True(App.Get<SubWindowController[]>(form, "_subWindow")[0].Visible);
 
                 await WatchNow(area);
