@@ -29,6 +29,8 @@ namespace Microsoft.Web.WebView2.Core
             {
                 "--disable-gpu", "--disable-background-networking", "--disable-component-update", "--disable-sync",
                 "--no-first-run", "--disable-back-forward-cache",
+                // the site stand-in serves its images from this machine, which chromium would block in other pages
+                "--disable-features=LocalNetworkAccessChecks,BlockInsecurePrivateNetworkRequests,PrivateNetworkAccessRespectPreflightResults",
             };
             if (Environment.UserName == "root")
             {
