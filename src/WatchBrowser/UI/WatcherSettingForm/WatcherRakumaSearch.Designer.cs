@@ -43,15 +43,15 @@ namespace WatchBrowser.UI.WatcherSettingForm
             // 
             // btnCancel
             // 
-            btnCancel.Location = new Point(253, 418);
+            btnCancel.Location = new Point(253, 360);
             // 
             // btnWatchStop
             // 
-            btnWatchStop.Location = new Point(164, 418);
+            btnWatchStop.Location = new Point(164, 360);
             // 
             // btnWatchStart
             // 
-            btnWatchStart.Location = new Point(75, 418);
+            btnWatchStart.Location = new Point(75, 360);
             // 
             // WatcherRakumaSearch
             // 
