@@ -35,6 +35,7 @@ namespace WatchBrowser.Tests
             var done = area.WVRemakeCount;
             area.WatchInfoObject.NextWatchTiming = DateTime.Now;
             await Ui.Until(() => area.WVRemakeCount > done && area.WebStatus == EnmWebStatus.Idle);
+            Assert.True(area.WatchInfoObject.NextWatchTiming > DateTime.Now, "the next watch waits for the interval");
             await Task.Delay(2000);
         }
 
@@ -143,8 +144,9 @@ namespace WatchBrowser.Tests
                 var image = Path.Combine(App.Get<string>(form, "_noticeImagePath"), wanted + ".png");
                 Assert.True(File.Exists(image));
                 App.Click(toast);
-                await Ui.Until(() => !File.Exists(image));
-                Assert.Contains("https://jp.mercari.com/item/" + wanted, File.ReadAllText(Environment.GetEnvironmentVariable("XDG_OPEN_LOG")));
+                var log = Environment.GetEnvironmentVariable("XDG_OPEN_LOG");
+                await Ui.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("https://jp.mercari.com/item/" + wanted));
+                Assert.False(File.Exists(image));
                 Assert.Equal(newest, watch.LastItemCode);
                 Assert.Equal(new[] { "Switch 新品 本体" }, await ListNames(form));
                 Assert.Equal("\"9,800円\"", await App.Get<WebViewEx>(form, "webWatchList").ExecuteScriptAsync("document.querySelector('#list .item .price').textContent"));
