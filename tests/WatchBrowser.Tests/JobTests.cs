@@ -1,22 +1,13 @@
 using System.Text.Json;
 using Common.Control.Web;
-using Common.Text;
 using Common.Window;
 using WatchBrowser.Model;
-using WatchBrowser.UI;
-using WatchBrowser.UI.WatcherSettingForm;
 
 namespace WatchBrowser.Tests
 {
     /// <summary>One test a job, through Form1 started as the program starts it.</summary>
     public class JobTests
     {
-        const string MercariSearch = "https://jp.mercari.com/search?keyword=Switch&order=desc&sort=created_time";
-
-
-
-
-
         [Fact]
         public async Task Start_opens_the_watch_list_with_the_saved_settings_and_tabs()
         {
