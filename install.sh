@@ -3,7 +3,7 @@
 # (apt packages; NuGet packages come with dotnet's restore), then builds.
 set -euo pipefail
 cd "$(dirname "$0")"
-packages="mono-complete xvfb xauth chromium fonts-droid-fallback xdg-utils openssl gcc"
+packages="mono-complete xvfb xauth chromium fonts-droid-fallback xdg-utils openssl gcc libasound2"
 missing=$(for p in $packages; do dpkg -s "$p" >/dev/null 2>&1 || echo "$p"; done)
 if [ -n "$missing" ]; then
     apt-get update -qq

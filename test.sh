@@ -16,6 +16,8 @@ printf '#!/bin/sh\necho "$*" >> "%s/xdg-open.log"\n' "$work" > "$work/bin/xdg-op
 chmod +x "$work/bin/xdg-open"
 export PATH="$work/bin:$PATH" XDG_OPEN_LOG="$work/xdg-open.log"
 export LD_LIBRARY_PATH="$root/src/WatchBrowser/bin/Debug/net48"
+# The sound device stand-in (stubs/sound): ALSA's default PCM is its null device.
+export ALSA_CONFIG_PATH="/usr/share/alsa/alsa.conf:$root/stubs/sound/asound.conf"
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 cd "$work"
 xvfb-run -a -s "-screen 0 1400x900x24" mono "$runner" "$root/tests/WatchBrowser.Tests/bin/Debug/net48/WatchBrowser.Tests.dll" \
