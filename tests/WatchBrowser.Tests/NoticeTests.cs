@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using WatchBrowser.Model;
 using WatchBrowser.UI.WatcherSettingForm;
 using static WatchBrowser.Tests.WatchTests;
@@ -79,6 +80,28 @@ namespace WatchBrowser.Tests
                 await Notice("old5", "通知済み");
                 Assert.Equal(99, history.Count);
                 Assert.Equal(new[] { "新着" }, await ListNames(form));
+            });
+        }
+
+        [Fact]
+        public async Task NoticeMain_with_the_sound_on_leaves_no_thread_busy()
+        {
+            await App.With(async form =>
+            {
+                App.Get<Setting>(form, "_setting").Notice.Sound = true;
+                var area = await SearchPane(form, EnmTabType.Mercari_Search, MercariSearch);
+                await App.CallAsync(form, "NoticeMain", EnmTabType.Mercari_Search, area, area.WatchInfoObject,
+                    new List<(string id, string name, string url, string price, string iconUrl)> { ("m2", "音あり", "https://jp.mercari.com/item/m2", "1000", "") });
+                await Task.Delay(1000);
+
+                // Without a sound device, the thread playing the beep stays at a full core.
+                var process = Process.GetCurrentProcess();
+                var cpu = process.TotalProcessorTime;
+                var clock = Stopwatch.StartNew();
+                await Task.Delay(4000);
+                process.Refresh();
+                var ratio = (process.TotalProcessorTime - cpu).TotalMilliseconds / clock.ElapsedMilliseconds;
+                Assert.True(ratio < 0.5, $"CPU time was {ratio:P0} of the time that passed");
             });
         }
     }
