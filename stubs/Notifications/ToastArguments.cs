@@ -23,6 +23,11 @@ namespace Microsoft.Toolkit.Uwp.Notifications
             }
         }
 
+        public bool TryGetValue(string key, out string value)
+        {
+            return _values.TryGetValue(key, out value);
+        }
+
         public static ToastArguments Parse(string toastArgumentsStr)
         {
             var result = new ToastArguments();

@@ -1,5 +1,6 @@
 using System.Security.Cryptography;
 using Common.Control;
+using Common.Control.Web;
 using Common.FileSystem;
 using Common.Text;
 using WatchBrowser.Model;
@@ -92,6 +93,23 @@ namespace WatchBrowser.Tests
                 Assert.Throws<Exception>(() => data.DeleteTabDataFromTabInfo(removed));
                 Assert.Throws<Exception>(() => data.GetTabInfoFromTabHeaderPanel(panels[1]));
                 Assert.Throws<Exception>(() => data.GetAreaInfoFromWebViewCore(null));
+            });
+        }
+
+        [Fact]
+        public async Task WebViewEx_OpenWeb_reports_its_own_page_not_the_one_it_replaced()
+        {
+            await Ui.Run(async () =>
+            {
+                using var form = new Form();
+                var view = new WebViewEx { Dock = DockStyle.Fill };
+                form.Controls.Add(view);
+                form.Show();
+                await view.InitializeAsync();
+                var missing = "https://jp.mercari.com/item/m404";
+                await view.OpenWebNoWait(missing);
+                Assert.Equal(WebViewEx.OPEN_WEB_RESULT.OK, await view.OpenWeb(WatchTests.MercariSearch));
+                Assert.Equal(WebViewEx.OPEN_WEB_RESULT.ERR, await view.OpenWeb(missing));
             });
         }
 

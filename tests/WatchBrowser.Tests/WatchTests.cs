@@ -69,6 +69,8 @@ namespace WatchBrowser.Tests
                     {
                         search.numWidthNum.Value = 45;
                         search.chkPrice.Checked = true;
+                        search.txtPriceMin.Text = "";
+                        search.btnWatchStart.PerformClick();
                         search.txtPriceMin.Text = "100";
                         search.btnWatchStart.PerformClick();
                         search.txtPriceMin.Text = "300";
@@ -99,7 +101,7 @@ namespace WatchBrowser.Tests
                 }
                 else
                 {
-                    Assert.Equal(new[] { "監視間隔は30秒以上を指定してください。", "最低金額は300円です。", "テキストに文字を入力してください。" }, Ui.Messages);
+                    Assert.Equal(new[] { "監視間隔は30秒以上を指定してください。", "最低金額は300円です。", "最低金額は300円です。", "テキストに文字を入力してください。" }, Ui.Messages);
                     Assert.Equal("Switch", ((dynamic)area.WatchInfoObject).TitleIncludeText);
                 }
 
@@ -180,6 +182,7 @@ namespace WatchBrowser.Tests
             Sites.Reset();
             await App.With(async form =>
             {
+                App.Get<Setting>(form, "_setting").Notice.WindowsToast = true;
                 var area = await SearchPane(form, EnmTabType.Update_Check, "https://www.google.com/search?q=Switch");
                 await StartWatch<WatcherUpdateCheck>(area, dialog => App.Control(dialog, "txtText1").Text = "限定モデル");
                 await WatchNow(area);
@@ -191,6 +194,22 @@ namespace WatchBrowser.Tests
                 Assert.Equal(SystemColors.Control, WatchButton(area).BackColor);
                 Assert.Equal("\"サイト更新チェック\"", await App.Get<WebViewEx>(form, "webWatchList").ExecuteScriptAsync("document.querySelector('#list .item .func').textContent"));
                 Assert.Equal("1", await App.Get<WebViewEx>(form, "webWatchList").ExecuteScriptAsync("document.querySelectorAll('#list .item').length"));
+
+                // Its toast has a URL and no image: a click opens the page and the handler does not fail.
+                var errors = new StringWriter();
+                var stderr = Console.Error;
+                Console.SetError(errors);
+                try
+                {
+                    App.Click(Application.OpenForms.Cast<Form>().Last(f => f.GetType().Name == "ToastWindow"));
+                    var log = Environment.GetEnvironmentVariable("XDG_OPEN_LOG");
+                    await Ui.Until(() => File.Exists(log) && File.ReadAllText(log).Contains("https://www.google.com/search?q=Switch"));
+                }
+                finally
+                {
+                    Console.SetError(stderr);
+                }
+                Assert.Equal("", errors.ToString());
             });
         }
 

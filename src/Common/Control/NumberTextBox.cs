@@ -9,8 +9,9 @@ namespace Common.Control
         {
             get
             {
-                // Throws FormatException when Text is empty, because backspace can clear the box.
-                return int.Parse(Text);
+                // 空欄（バックスペースで消した場合）や int に収まらない桁数は 0 とする
+                int.TryParse(Text, out int number);
+                return number;
             }
 
             set

@@ -41,10 +41,12 @@ namespace Common.FileSystem
                 // "App.Resources.icon.png". A missing resource gives a null stream, which Bitmap
                 // rejects.
                 using (Stream myStream = myAssembly.GetManifestResourceStream(myAssembly.GetName().Name + "." + folderName + "." + fileName))
+                using (Bitmap source = new Bitmap(myStream))
                 {
                     // The cached Bitmap is shared by every caller; disposing it breaks later
-                    // GetImage results.
-                    Bitmap bmp = new Bitmap(myStream);
+                    // GetImage results. GDI+ は読み込み元のストリームを使い続けるため、
+                    // ストリームから切り離した複製をキャッシュする
+                    Bitmap bmp = new Bitmap(source);
                     _bitmap.Add(fileName, bmp);
                     return bmp;
                 }

@@ -9,8 +9,8 @@ namespace Common.Notification
     class ToastNotification
     {
         /// <summary>
-        /// Adds one handler per call, so calling twice opens the link twice for each click. The
-        /// handler expects every toast to carry a "url" argument.
+        /// Adds one handler per call, so calling twice opens the link twice for each click. A toast
+        /// without a "url" (Send) or "image" (Send, Send_Url) argument skips that step.
         /// </summary>
         public static void ListenActivation_Url_Image(bool deleteImage = false)
         {
@@ -19,18 +19,22 @@ namespace Common.Notification
                 ToastArguments args = ToastArguments.Parse(toastArgs.Argument);
                 var userInput = toastArgs.UserInput;
 
-                // Toasts from Send have no "url" argument; the indexer throws when one is clicked.
-                string url = args["url"];
+                // Send のトーストには "url" がないため、開くものはない
+                if (!args.TryGetValue("url", out string url))
+                {
+                    return;
+                }
                 // Mono (Linux) のシェル実行はURLを開けないため、xdg-open に渡す
                 Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
                     ? new ProcessStartInfo("xdg-open", url) { UseShellExecute = false }
                     : new ProcessStartInfo(url) { UseShellExecute = true });
 
-                if (deleteImage)
+                // Send_Url のトーストには "image" がない
+                if (deleteImage && args.TryGetValue("image", out string image))
                 {
                     // The image is deleted only once the toast is clicked; ignored toasts leave
                     // their files in place.
-                    System.IO.File.Delete(args["image"]);
+                    System.IO.File.Delete(image);
                 }
 
             };

@@ -51,6 +51,8 @@ namespace Common.Control.Web
         private bool _webOpenError;
 
         private bool _flgNavigating;
+        // このクラスで始めて、まだ完了していないナビゲーションの数
+        private int _pendingNavigationCount;
 
         public delegate void ActionLogEventEventHandler(string mess);
         public event ActionLogEventEventHandler? ActionLogEvent;
@@ -68,9 +70,9 @@ namespace Common.Control.Web
         /// <param name="e"></param>
         protected virtual void WebViewEx_CoreWebView2InitializationCompleted(object? sender, CoreWebView2InitializationCompletedEventArgs e)
         {
-            // Set even when initialization failed. In that case CoreWebView2 is null, the handler
-            // attachment below throws and is swallowed, and later waits never see a completion.
-            _flgInitialComp = true;
+            // Stays false when initialization failed (CoreWebView2 is null), so InitialWait times out
+            // and OpenWeb reports ERR instead of navigating a missing browser.
+            _flgInitialComp = e.IsSuccess;
             try
             {
                 //ナビゲーション終了した時のイベントハンドラー追加
@@ -137,6 +139,7 @@ namespace Common.Control.Web
 
                 // URLを開く
                 base.CoreWebView2.Navigate(url);
+                _pendingNavigationCount++;
 
                 // The flags are reset after Navigate. The completion event comes through the
                 // message loop at the next await, so it cannot be lost here.
@@ -182,6 +185,7 @@ namespace Common.Control.Web
             {
                 // URLを開く
                 base.CoreWebView2.Navigate(url);
+                _pendingNavigationCount++;
 
                 _openUrl = url;
 
@@ -224,6 +228,7 @@ namespace Common.Control.Web
 
                 // URLを開く
                 base.CoreWebView2.Reload();
+                _pendingNavigationCount++;
 
                 // Reset after Reload for the same reason as in OpenWeb: the completion event
                 // cannot arrive before the next await.
@@ -414,6 +419,14 @@ namespace Common.Control.Web
             // Fires for every navigation, including ones this class did not start, and sets the
             // same shared flags.
             ActionLogEvent?.Invoke($"WebViewEx.WebViewEx_NavigationCompleted 開始：{_openUrl},{e.IsSuccess}");
+
+            // 後から始めたナビゲーションが残っていれば、これは置き換えられた前のナビゲーションの完了なので結果にしない
+            if (_pendingNavigationCount > 1)
+            {
+                _pendingNavigationCount--;
+                return;
+            }
+            _pendingNavigationCount = 0;
 
             if (e.IsSuccess)
             {
