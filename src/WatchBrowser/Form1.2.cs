@@ -102,7 +102,15 @@ namespace WatchBrowser
         private async void CoreWebView2_NavigationCompleted(object sender, CoreWebView2NavigationCompletedEventArgs e)
         {
             //成功失敗どちらでも呼ばれるため失敗であればここで終了
-            if (!e.IsSuccess) return;
+            //（処理待ちのまま残さないようアイドル状態に戻す。別のナビゲーションに置き換えられた中断は、その完了を待つ）
+            if (!e.IsSuccess)
+            {
+                if (e.WebErrorStatus != CoreWebView2WebErrorStatus.OperationCanceled)
+                {
+                    _tabData.GetAreaInfoFromWebViewCore((CoreWebView2)sender).WebStatus = EnmWebStatus.Idle;
+                }
+                return;
+            }
 
             //WebView・エリア情報・タブ情報を特定
             var wvcore = (CoreWebView2)sender;

@@ -192,7 +192,7 @@ namespace WatchBrowser
 
       //通知
       if (title.Count > 0)
-        this.NoticeMain(tabType, areaInfo, watchInfo, title);
+        await this.NoticeMain(tabType, areaInfo, watchInfo, title);
     }
   }
 }

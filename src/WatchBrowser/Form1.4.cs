@@ -67,13 +67,13 @@ public partial class Form1 : Form
 		{
 			case EnmTabType.Mercari_Search:
 			case EnmTabType.Mercari_Follow:
-				toastTitle = await areaInfo.WebView.ExecuteScriptAsync("document.querySelector('h1').textContent");
+				toastTitle = JsonSerializer.Deserialize<string>(await areaInfo.WebView.ExecuteScriptAsync("document.querySelector('h1').textContent"));
 				break;
 			case EnmTabType.PayPayFurima_Search:
-				toastTitle = await areaInfo.WebView.ExecuteScriptAsync("document.querySelector('h1').textContent");
+				toastTitle = JsonSerializer.Deserialize<string>(await areaInfo.WebView.ExecuteScriptAsync("document.querySelector('h1').textContent"));
 				break;
 			case EnmTabType.Rakuma_Search:
-				toastTitle = await areaInfo.WebView.ExecuteScriptAsync("document.querySelectorAll('h1')[2].innerText");
+				toastTitle = JsonSerializer.Deserialize<string>(await areaInfo.WebView.ExecuteScriptAsync("document.querySelectorAll('h1')[2].innerText"));
 				break;
 			case EnmTabType.Update_Check:
 				toastTitle = "サイト更新あり";
@@ -200,19 +200,20 @@ public partial class Form1 : Form
 
 					if (res.StatusCode != System.Net.HttpStatusCode.OK)
 					{
-						// A non-OK image response ends the whole method, so later items,
-						// watch-list entries, the sound and the flash are skipped.
-						return;
+						// 画像が取れない場合は画像なしで通知し、残りの商品・一覧・音・フラッシュを続ける
+						ToastNotification.Send_Url(toastTitle, productName, info.url);
 					}
+					else
+					{
+						// The file is named after the URL's last segment without its query, so equal
+						// names overwrite each other.
+						var imageFilePath = Path.Combine(_noticeImagePath, Path.GetFileName(info.iconUrl).RemoveRight("?"));
+						using var sr = await res.Content.ReadAsStreamAsync();
+						using var sw = File.Create(imageFilePath);
+						sr.CopyTo(sw);
 
-					// The file is named after the URL's last segment without its query, so equal
-					// names overwrite each other.
-					var imageFilePath = Path.Combine(_noticeImagePath, Path.GetFileName(info.iconUrl).RemoveRight("?"));
-					using var sr = await res.Content.ReadAsStreamAsync();
-					using var sw = File.Create(imageFilePath);
-					sr.CopyTo(sw);
-
-					ToastNotification.Send_Url_Image(toastTitle, productName, info.url, imageFilePath);
+						ToastNotification.Send_Url_Image(toastTitle, productName, info.url, imageFilePath);
+					}
 				}
 			}
 

@@ -314,14 +314,13 @@ namespace WatchBrowser
             if (strMessage != null && sender != null)
             {
                 CoreWebView2 _webView2 = (CoreWebView2)sender;
-                // Parsed before the try block, so malformed JSON is not caught by the "URL not
-                // recognised" message below.
-                var result = JsonToLibary.ParseJson(strMessage);
 
                 // Any failure in lookup, missing keys, casts or navigation shows the same message;
                 // the cause is not reported.
                 try
                 {
+                    var result = JsonToLibary.ParseJson(strMessage);
+
                     // Tab types without a case here ignore the message and the button panel stays
                     // as it was.
                     switch(_tabData.GetTabInfoFromWebViewCore(_webView2).TabType)

@@ -52,19 +52,17 @@ namespace WatchBrowser
             }
             else if (header_Accept.Contains("text/css"))
             {
-                using (var ms = new MemoryStream(Encoding.GetEncoding("UTF-8").GetBytes("")))
-                {
-                    e.Response = this.CoreWebView2.Environment.CreateWebResourceResponse(ms,
-                        200, "OK", "Content-Type: text/css");
-                }
+                // ブラウザはハンドラーが戻った後で応答のストリームを読むため、ここでは破棄しない
+                var ms = new MemoryStream(Encoding.GetEncoding("UTF-8").GetBytes(""));
+                e.Response = this.CoreWebView2.Environment.CreateWebResourceResponse(ms,
+                    200, "OK", "Content-Type: text/css");
             }
             else if (header_Accept.Contains("javascript") && js_BlackUrlList.Exists(x => e.Request.Uri.Contains(x)))
             {
-                using (var ms = new MemoryStream(Encoding.GetEncoding("UTF-8").GetBytes("")))
-                {
-                    e.Response = this.CoreWebView2.Environment.CreateWebResourceResponse(ms,
-                        200, "OK", "Content-Type: text/javascript");
-                }
+                // ブラウザはハンドラーが戻った後で応答のストリームを読むため、ここでは破棄しない
+                var ms = new MemoryStream(Encoding.GetEncoding("UTF-8").GetBytes(""));
+                e.Response = this.CoreWebView2.Environment.CreateWebResourceResponse(ms,
+                    200, "OK", "Content-Type: text/javascript");
             }
         }
     }

@@ -145,6 +145,9 @@ namespace WatchBrowser.Tests
                 var area = (await App.AddTab(form, "新規", EnmTabType.Mercari_Search)).AreaInfos[0];
                 await App.Post(area.WebView, "{\"mode\":\"url\",\"url\":\"jp.mercari.com no url\"}");
                 await Ui.Until(() => Ui.Messages.Contains("URLを認識できませんでした。"));
+                Ui.Messages.Clear();
+                await App.Post(area.WebView, "not json");
+                await Ui.Until(() => Ui.Messages.Contains("URLを認識できませんでした。"));
                 Assert.False(area.WebView.Controls["pnlButtonList"].Visible);
             });
         }

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Text.Json;
 using WatchBrowser.Model;
 using WatchBrowser.UI.WatcherSettingForm;
 using static WatchBrowser.Tests.WatchTests;
@@ -63,17 +64,20 @@ namespace WatchBrowser.Tests
         }
 
         [Fact]
-        public async Task NoticeMain_keeps_the_last_99_ids_and_skips_ids_already_notified()
+        public async Task NoticeMain_keeps_the_last_99_ids_skips_ids_already_notified_and_goes_on_without_a_missing_image()
         {
             await App.With(async form =>
             {
+                App.Get<Setting>(form, "_setting").Notice.WindowsToast = true;
                 var area = await SearchPane(form, EnmTabType.Mercari_Search, MercariSearch);
                 var history = App.Get<List<string>>(form, "_noticeProductHistory");
                 history.AddRange(Enumerable.Range(0, 99).Select(i => "old" + i));
-                async Task Notice(string id, string name) => await App.CallAsync(form, "NoticeMain", EnmTabType.Mercari_Search, area, area.WatchInfoObject,
-                    new List<(string id, string name, string url, string price, string iconUrl)> { (id, name, "https://jp.mercari.com/item/" + id, "1000", "") });
+                async Task Notice(string id, string name, string iconUrl = "") => await App.CallAsync(form, "NoticeMain", EnmTabType.Mercari_Search, area, area.WatchInfoObject,
+                    new List<(string id, string name, string url, string price, string iconUrl)> { (id, name, "https://jp.mercari.com/item/" + id, "1000", iconUrl) });
 
-                await Notice("m1", "新着");
+                // The image server has no picture for this item: the notice goes on without it.
+                var images = JsonSerializer.Deserialize<string>(await area.WebView.ExecuteScriptAsync("new URL(document.querySelector('img').src).origin"));
+                await Notice("m1", "新着", images + "/img/missing.png");
                 Assert.Equal(99, history.Count);
                 Assert.Equal("old1", history[0]);
                 Assert.Equal("m1", history[98]);

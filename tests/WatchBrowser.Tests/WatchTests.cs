@@ -168,6 +168,19 @@ namespace WatchBrowser.Tests
                 var area = await SearchPane(form, EnmTabType.Mercari_Follow, "https://jp.mercari.com/user/profile/100");
                 await StartWatch<WatcherMercariFollow>(area);
                 await WatchNow(area);
+
+                // A watch load that fails (the site answers 500) leaves the pane idle, not waiting.
+                File.WriteAllText(Environment.GetEnvironmentVariable("SITES_DATA"), "[");
+                try
+                {
+                    area.WatchInfoObject.NextWatchTiming = DateTime.Now;
+                    await Ui.Until(() => area.WatchInfoObject.NextWatchTiming > DateTime.Now);
+                    await Ui.Until(() => area.WebStatus == EnmWebStatus.Idle, 8);
+                }
+                finally
+                {
+                    Sites.Reset();
+                }
                 Sites.Add("mercari", "出品者の新作", 1200, "100");
                 Sites.Add("mercari", "他の出品者の品", 1200, "200");
                 await WatchNow(area);

@@ -76,9 +76,8 @@ namespace WatchBrowser.Model
                 return false;
             }
 
-            // Here "s?" makes the s optional, so any URL containing the site root matches, search
-            // page or not.
-            if (Regex.IsMatch(url, @"https://fril.jp/s?.*") == false)
+            // The question mark is escaped, so only the search page "s?..." matches.
+            if (Regex.IsMatch(url, @"https://fril.jp/s\?.*") == false)
             {
                 return false;
             }

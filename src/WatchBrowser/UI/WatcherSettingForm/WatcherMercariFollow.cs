@@ -42,8 +42,8 @@ namespace WatchBrowser.UI.WatcherSettingForm
                 chkNew.Checked = true;
                 chkPrice.Checked = false;
                 // The default price range is saved only if the user enables the price check, and
-                // btnWatchStart_Click then requires a minimum of at least 300.
-                txtPriceMin.Number = 1;
+                // btnWatchStart_Click then requires a minimum of at least 300, the default here.
+                txtPriceMin.Number = 300;
                 txtPriceMin.Enabled = false;
                 txtPriceMax.Number = 10000;
                 txtPriceMax.Enabled = false;

@@ -120,7 +120,7 @@ namespace WatchBrowser.UI.WatcherSettingForm
                 chkLightLoad.Checked = false;
                 chkNew.Checked = true;
                 chkPrice.Checked = false;
-                txtPriceMin.Number = 1;
+                txtPriceMin.Number = 300;
                 txtPriceMin.Enabled = false;
                 txtPriceMax.Number = 10000;
                 txtPriceMax.Enabled = false;
@@ -274,6 +274,7 @@ namespace WatchBrowser.UI.WatcherSettingForm
             groupBox1.Controls.Add(chkTitleExclude);
             groupBox1.Controls.Add(label5);
             groupBox1.Controls.Add(label4);
+            groupBox1.Controls.Add(label3);
             groupBox1.Controls.Add(txtPriceMax);
             groupBox1.Controls.Add(txtPriceMin);
             groupBox1.Controls.Add(txtTitleInclude);

@@ -40,7 +40,7 @@ namespace WatchBrowser.UI.WatcherSettingForm
                 chkPrice.Checked = false;
                 // These defaults replace the designer values, and the minimum of 300 is enforced
                 // only once the price check is enabled.
-                txtPriceMin.Number = 1;
+                txtPriceMin.Number = 300;
                 txtPriceMin.Enabled = false;
                 txtPriceMax.Number = 10000;
                 txtPriceMax.Enabled = false;

@@ -30,7 +30,7 @@ namespace WatchBrowser.UI.WatcherSettingForm
                 chkLightLoad.Checked = false;
                 chkNew.Checked = true;
                 chkPrice.Checked = false;
-                txtPriceMin.Number = 1;
+                txtPriceMin.Number = 300;
                 txtPriceMin.Enabled = false;
                 txtPriceMax.Number = 10000;
                 txtPriceMax.Enabled = false;
