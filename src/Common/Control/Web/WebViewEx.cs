@@ -417,7 +417,7 @@ namespace Common.Control.Web
         private void WebViewEx_NavigationCompleted(object? sender, CoreWebView2NavigationCompletedEventArgs e)
         {
             // Fires for every navigation, including ones this class did not start, and sets the
-            // same shared flags.
+            // same shared flags (but not for one that a later call of this class replaced).
             ActionLogEvent?.Invoke($"WebViewEx.WebViewEx_NavigationCompleted 開始：{_openUrl},{e.IsSuccess}");
 
             // 後から始めたナビゲーションが残っていれば、これは置き換えられた前のナビゲーションの完了なので結果にしない
