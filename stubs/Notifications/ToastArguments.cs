@@ -8,21 +8,6 @@ namespace Microsoft.Toolkit.Uwp.Notifications
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
 
-        /// <summary>
-        /// Throws KeyNotFoundException when the key is missing.
-        /// </summary>
-        public string this[string key]
-        {
-            get
-            {
-                if (!_values.TryGetValue(key, out var value))
-                {
-                    throw new KeyNotFoundException($"The toast has no argument \"{key}\".");
-                }
-                return value;
-            }
-        }
-
         public bool TryGetValue(string key, out string value)
         {
             return _values.TryGetValue(key, out value);
