@@ -669,7 +669,7 @@ namespace WatchBrowser
                 }
                 // The wait shrinks by 5 ms on each attempt, so later retries poll a little faster
                 // than early ones while the list may still be rendering.
-                await Task.Delay(CG_COUNT_MAX - (i * 5));
+                await Task.Delay(JS_RETRY_WAIT_MAX - (i * 5));
             }
             // No result after the retries keeps the previous LastItemCode and spare list, so a
             // slow page never wipes the baseline.

@@ -76,7 +76,7 @@ namespace WatchBrowser
         /// <summary>
         /// Normalizes each area before writing: a blank page is stored as an empty URL, so on
         /// restore OpenWebInitialize shows the blank-screen resource instead. The file holds the
-        /// whole _tabData as JSON encrypted with KK.
+        /// whole _tabData as JSON encrypted with TAB_DATA_PASSWORD.
         /// </summary>
         private async Task SaveTabData()
         {
@@ -150,7 +150,7 @@ namespace WatchBrowser
 
             string saveData = JsonSerializer.Serialize(_tabData);
 
-            saveData = Common.Text.CryptAES.Encrypt(saveData, KK);
+            saveData = Common.Text.CryptAES.Encrypt(saveData, TAB_DATA_PASSWORD);
 
             File.WriteAllText(TAB_DATA_JSON_FILENAME, saveData);
         }

@@ -81,7 +81,7 @@ namespace WatchBrowser
 
         // The wait shrinks by 5 ms each retry, so later retries poll sooner. At most 20 script
         // runs are tried before giving up.
-        await Task.Delay(CG_COUNT_MAX - (i * 5));   //遅延調整版
+        await Task.Delay(JS_RETRY_WAIT_MAX - (i * 5));   //遅延調整版
       }
 
       if (jsonString == null || jsonString == "" || jsonString == "null")

@@ -19,14 +19,14 @@ namespace WatchBrowser
     {
         #region フィールド
 
-        // タブ情報ファイル（KKで暗号化）
+        // タブ情報ファイル（TAB_DATA_PASSWORDで暗号化）
         private const string TAB_DATA_JSON_FILENAME = "tabData.dat";
         // 設定ファイル
         private const string SETTING_DATA_JSON_FILENAME = "setting.json";
         // タブ情報ファイルのパスワード
-        private const string KK = "WatchBrowserTabData";
+        private const string TAB_DATA_PASSWORD = "WatchBrowserTabData";
         // JS実行の再試行の基本待ち時間（ミリ秒）、再試行ごとに5ミリ秒ずつ短くなる
-        private const int CG_COUNT_MAX = 200;
+        private const int JS_RETRY_WAIT_MAX = 200;
 
         private TabData _tabData = new TabData();
         private Setting _setting = new Setting();
@@ -78,7 +78,7 @@ namespace WatchBrowser
                 //タブ情報の読込
                 if (File.Exists(TAB_DATA_JSON_FILENAME))
                 {
-                    _tabData = JsonSerializer.Deserialize<TabData>(CryptAES.Decrypt(File.ReadAllText(TAB_DATA_JSON_FILENAME), KK))!;
+                    _tabData = JsonSerializer.Deserialize<TabData>(CryptAES.Decrypt(File.ReadAllText(TAB_DATA_JSON_FILENAME), TAB_DATA_PASSWORD))!;
                     foreach (var tabInfo in _tabData.TabInfos)
                     {
                         foreach (var areaInfo in tabInfo.AreaInfos)

@@ -65,7 +65,7 @@ namespace WatchBrowser.Tests
 
         public static TabData Tabs(Form1 form) => Get<TabData>(form, "_tabData");
 
-        public static string Key => (string)typeof(Form1).GetField("KK", Any).GetValue(null);
+        public static string Key => (string)typeof(Form1).GetField("TAB_DATA_PASSWORD", Any).GetValue(null);
 
         /// <summary>Writes the encrypted tab file Form1 reads at start.</summary>
         public static void WriteTabFile(string dir, string json) =>
