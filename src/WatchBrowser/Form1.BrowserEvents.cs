@@ -14,7 +14,7 @@ namespace WatchBrowser
 {
     public partial class Form1 : Form
     {
-        #region WEBメッセージリスナ(魚図鑑から呼ばれる)
+        #region WEBメッセージリスナ(監視一覧から呼ばれる)
 
         /// <summary>
         /// ブラウザ上のJSからホストアプリケーションへデータが送られると呼び出される処理

@@ -23,13 +23,13 @@ public partial class Form1 : Form
 			return;
 		}
 		var watchInfo = (WatchInfo_UpdateCheck)areaInfo.WatchInfoObject;
-		var lastInfo = new List<(string id, string name, string url, string price, string iconUrl)>();
+		var noticeList = new List<(string id, string name, string url, string price, string iconUrl)>();
 		if (watchInfo.CheckType == WatchInfo_UpdateCheck.EnmUpdateCheckType.ShowText)
 		{
 			if (pageText.Contains(watchInfo.Text1))
 			{
-				lastInfo.Add(("", "", areaInfo.WebView.Source.ToString(), "", ""));
-				await NoticeMain(tabType, areaInfo, watchInfo, lastInfo);
+				noticeList.Add(("", "", areaInfo.WebView.Source.ToString(), "", ""));
+				await NoticeMain(tabType, areaInfo, watchInfo, noticeList);
 				// Clearing IsWatch makes SetNextWatchTiming schedule nothing, so a match alerts
 				// once and the button returns to its idle look.
 				watchInfo.IsWatch = false;
@@ -42,8 +42,8 @@ public partial class Form1 : Form
 		{
 			if (pageText.Contains(watchInfo.Text1) == false)
 			{
-				lastInfo.Add(("", "", areaInfo.WebView.Source.ToString(), "", ""));
-				await NoticeMain(tabType, areaInfo, watchInfo, lastInfo);
+				noticeList.Add(("", "", areaInfo.WebView.Source.ToString(), "", ""));
+				await NoticeMain(tabType, areaInfo, watchInfo, noticeList);
 				watchInfo.IsWatch = false;
 
 				var btnWatch = (Button)areaInfo.WebView.Controls["pnlButtonList"].Controls["btnWatch"];
@@ -217,7 +217,7 @@ public partial class Form1 : Form
 				}
 			}
 
-			var iconPath = "";
+			var conditions = "";
 			var searchTitle = "";
 			var funcName = "";
 			switch (tabType)
@@ -261,22 +261,22 @@ public partial class Form1 : Form
 				case EnmTabType.PayPayFurima_Search:
 					if ((bool)dynamicWatchInfo.IsPriceCheck)
 					{
-						iconPath += $"金額：{dynamicWatchInfo.PriceMin}～{dynamicWatchInfo.PriceMax}";
+						conditions += $"金額：{dynamicWatchInfo.PriceMin}～{dynamicWatchInfo.PriceMax}";
 					}
 					if ((bool)dynamicWatchInfo.IsTitleIncludeCheck)
 					{
 						// "<br>" is added only as a separator between conditions.
-						iconPath += iconPath == "" ? "" : "<br>";
-						iconPath += $"一致文字：{dynamicWatchInfo.TitleIncludeText}";
+						conditions += conditions == "" ? "" : "<br>";
+						conditions += $"一致文字：{dynamicWatchInfo.TitleIncludeText}";
 					}
 					if ((bool)dynamicWatchInfo.IsTitleExcluciveCheck)
 					{
-						iconPath += iconPath == "" ? "" : "<br>";
-						iconPath += $"除外文字：{dynamicWatchInfo.TitleExcluciveText}";
+						conditions += conditions == "" ? "" : "<br>";
+						conditions += $"除外文字：{dynamicWatchInfo.TitleExcluciveText}";
 					}
 					// Each argument goes through JsonSerializer so it becomes a valid JS string
 					// literal. info.price must parse as an int, and 12345 is shown as "12,345円".
-					await webWatchList.ExecuteScriptAsync($"addTop({JsonSerializer.Serialize(funcName)}, {JsonSerializer.Serialize(searchTitle)}, {JsonSerializer.Serialize(iconPath)}, {JsonSerializer.Serialize(productName)}, {JsonSerializer.Serialize($"{int.Parse(info.price):N0}円")}, {JsonSerializer.Serialize(info.iconUrl)}, {JsonSerializer.Serialize(info.url)});");
+					await webWatchList.ExecuteScriptAsync($"addTop({JsonSerializer.Serialize(funcName)}, {JsonSerializer.Serialize(searchTitle)}, {JsonSerializer.Serialize(conditions)}, {JsonSerializer.Serialize(productName)}, {JsonSerializer.Serialize($"{int.Parse(info.price):N0}円")}, {JsonSerializer.Serialize(info.iconUrl)}, {JsonSerializer.Serialize(info.url)});");
 					break;
 				case EnmTabType.Update_Check:
 					//チェックタイプ

@@ -117,7 +117,7 @@ namespace WatchBrowser
       if (!watchInfo.IsNewCheck)
         return;
 
-      var title = new List<(string cd, string title, string url, string price, string imageUrl)>();
+      var noticeList = new List<(string cd, string title, string url, string price, string imageUrl)>();
       for (var i = 0; i < itemList.Count; i++)
       {
         var flg = false;
@@ -131,7 +131,7 @@ namespace WatchBrowser
         {
           //条件指定無しの場合は全て通知
           flg = true;
-          title.Add((itemList[i]["cd"], itemList[i]["title"], itemList[i]["url"], itemList[i]["price"], itemList[i]["image_url"]));
+          noticeList.Add((itemList[i]["cd"], itemList[i]["title"], itemList[i]["url"], itemList[i]["price"], itemList[i]["image_url"]));
         }
         else
         {
@@ -176,7 +176,7 @@ namespace WatchBrowser
           }
 
           if (flg)
-            title.Add((itemList[i]["cd"], itemList[i]["title"], itemList[i]["url"], itemList[i]["price"], itemList[i]["image_url"]));
+            noticeList.Add((itemList[i]["cd"], itemList[i]["title"], itemList[i]["url"], itemList[i]["price"], itemList[i]["image_url"]));
         }
       }
 
@@ -191,8 +191,8 @@ namespace WatchBrowser
         watchInfo.LastItemCodeSpare.Add(itemList[i]["cd"]);
 
       //通知
-      if (title.Count > 0)
-        await this.NoticeMain(tabType, areaInfo, watchInfo, title);
+      if (noticeList.Count > 0)
+        await this.NoticeMain(tabType, areaInfo, watchInfo, noticeList);
     }
   }
 }
