@@ -26,7 +26,6 @@ namespace WatchBrowser
             var message = e.TryGetWebMessageAsString();
             if (message != null && sender != null)
             {
-                var tmpCoreWebView = (CoreWebView2)sender;
                 var jsonObject= Common.FileSystem.JsonToLibary.ParseJson(message);
 
                 try
@@ -621,8 +620,7 @@ namespace WatchBrowser
             }
             else if (tabType == EnmTabType.Mercari_Follow)
             {
-                var tmp = (WatchInfo_MercariFollow)areaInfo.WatchInfoObject;
-                watchInfo = tmp;
+                watchInfo = (WatchInfo_MercariFollow)areaInfo.WatchInfoObject;
                 jsFile = "Mercari_GetLastProductCode.js";
             }
             else if (tabType == EnmTabType.PayPayFurima_Search)

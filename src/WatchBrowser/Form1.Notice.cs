@@ -311,7 +311,7 @@ public partial class Form1 : Form
 			// FlashWindowEx requires cbSize to equal the struct size.
 			fwInfo.cbSize = Convert.ToUInt32(Marshal.SizeOf(fwInfo));
 			fwInfo.hwnd = this.Handle;
-			fwInfo.dwFlags = (uint)User32.FLASHW_ALL;
+			fwInfo.dwFlags = User32.FLASHW_ALL;
 			fwInfo.uCount = 5;
 			// A timeout of 0 uses the cursor blink rate. The window flashes 5 times, on both the
 			// caption and the taskbar button.
