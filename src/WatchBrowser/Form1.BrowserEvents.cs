@@ -186,7 +186,7 @@ namespace WatchBrowser
                 areaInfo.JsGcCount++;
                 // Runs window.gc() on every 11th completed watch per area, then resets the count.
                 // It only runs after the view has finished initialising.
-                if (areaInfo.JsGcCount > 10)
+                if (areaInfo.JsGcCount > AreaInfo.JS_GC_COUNT_MAX)
                 {
                     if (areaInfo.WebView.IsInitialComp == true)
                     {
@@ -200,7 +200,7 @@ namespace WatchBrowser
                 // Rebuilds the pane on every 51st completed watch per area. If the view is not yet
                 // initialised, the count keeps rising and the rebuild happens on the next
                 // completion after initialisation.
-                if (areaInfo.WVRemakeCount > 50)
+                if (areaInfo.WVRemakeCount > AreaInfo.WV_REMAKE_COUNT_MAX)
                 {
                     if (areaInfo.WebView.IsInitialComp == true)
                     {

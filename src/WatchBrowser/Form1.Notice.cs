@@ -85,7 +85,7 @@ public partial class Form1 : Form
 		if (_setting.Notice.SubWindow)
 		{
 			var subWindows = new List<int>();
-			for (int cnt = 0; cnt < 4; cnt++)
+			for (int cnt = 0; cnt < _subWindow.Length; cnt++)
 			{
 				if (_subWindow[cnt].Visible == false)
 				{

@@ -87,7 +87,7 @@ namespace WatchBrowser
                 // The counter goes up on every reload. It is never reset by a successful load, so
                 // every 21st reload goes through the blank-page round trip.
                 areaInfo.BlankPageCount++;
-                if (areaInfo.BlankPageCount > 20)
+                if (areaInfo.BlankPageCount > AreaInfo.BLANK_PAGE_COUNT_MAX)
                 {
                     areaInfo.WebView.NavigateToString("<html></html>");
                     areaInfo.WebView.GoBack();

@@ -38,7 +38,7 @@ namespace Common.Control.Web
         /// <summary>
         /// タイムアウト時間（＊0以下は無限）
         /// </summary>
-        private int _timeoutSec = 30;
+        private int _timeoutSec = DEFAULT_TIMEOUT_SEC;
         public const int DEFAULT_TIMEOUT_SEC = 30;
 
         // 初期化終了しているかのフラグ
