@@ -223,7 +223,7 @@ public partial class Form1 : Form
 			switch (tabType)
 			{
 				case EnmTabType.Mercari_Search:
-					funcName = "メルカリ（検索結果）";
+					funcName = TabTypeName.MercariSearch;
 					searchTitle = await areaInfo.WebView.ExecuteScriptAsync("document.getElementsByTagName(\"h1\")[0].textContent;");
 					// Strips the JSON quotes that ExecuteScriptAsync puts around the string
 					// result.
@@ -231,24 +231,24 @@ public partial class Form1 : Form
 					searchTitle = searchTitle.Replace(" の検索結果", "");
 					break;
 				case EnmTabType.Mercari_Follow:
-					funcName = "メルカリ（フォロー）";
+					funcName = TabTypeName.MercariFollow;
 					searchTitle = await areaInfo.WebView.ExecuteScriptAsync("document.getElementsByTagName(\"h1\")[1].textContent;");
 					searchTitle = searchTitle.Replace("\"", "");
 					break;
 				case EnmTabType.PayPayFurima_Search:
-					funcName = "Yahooフリマ（検索結果）";
+					funcName = TabTypeName.PayPayFurimaSearch;
 					searchTitle = await areaInfo.WebView.ExecuteScriptAsync("document.getElementsByTagName(\"h1\")[0].textContent;");
 					searchTitle = searchTitle.Replace("\"", "");
 					searchTitle = searchTitle.Replace(" の検索結果", "");
 					break;
 				case EnmTabType.Rakuma_Search:
-					funcName = "ラクマ（検索結果）";
+					funcName = TabTypeName.RakumaSearch;
 					searchTitle = await areaInfo.WebView.ExecuteScriptAsync("document.getElementsByTagName(\"h1\")[0].textContent;");
 					searchTitle = searchTitle.Replace("\"", "");
 					searchTitle = searchTitle.Replace(" の検索結果", "");
 					break;
 				case EnmTabType.Update_Check:
-					funcName = "サイト更新チェック";
+					funcName = TabTypeName.UpdateCheck;
 					break;
 				default:
 					break;
@@ -284,10 +284,10 @@ public partial class Form1 : Form
 					switch ((WatchInfo_UpdateCheck.EnmUpdateCheckType)dynamicWatchInfo.CheckType)
 					{
 						case WatchInfo_UpdateCheck.EnmUpdateCheckType.ShowText:
-							checkType = "以下のテキストが表示された場合";
+							checkType = WatchInfo_UpdateCheck.CHECK_TYPE_SHOWTEXT;
 							break;
 						case WatchInfo_UpdateCheck.EnmUpdateCheckType.HideText:
-							checkType = "以下のテキストが消えた場合";
+							checkType = WatchInfo_UpdateCheck.CHECK_TYPE_HIDETEXT;
 							break;
 						default:
 							break;

@@ -17,8 +17,8 @@ namespace WatchBrowser.UI.WatcherSettingForm
         {
             //コンボの初期化
             cmbCheckType.Items.AddRange(new object[] {
-            "以下のテキストが表示された場合",
-            "以下のテキストが消えた場合" });
+            WatchInfo_UpdateCheck.CHECK_TYPE_SHOWTEXT,
+            WatchInfo_UpdateCheck.CHECK_TYPE_HIDETEXT });
 
             // The check-type items must already be added before this point, because SelectedIndex
             // is set below. Their order maps to EnmUpdateCheckType.
