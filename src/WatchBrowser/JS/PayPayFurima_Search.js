@@ -1,11 +1,11 @@
 // Items of a Yahoo! Flea Market (PayPay) search page, in page order (newest first): [{cd, title, url, price, image_url}].
 // Items are found by their links (https://paypayfleamarket.yahoo.co.jp/item/z...); [] while the list is not rendered.
 (() => {
-  const form = /^https:\/\/paypayfleamarket\.yahoo\.co\.jp\/item\/(z[0-9A-Za-z]+)\/?(?:[?#]|$)/;
+  const itemUrl = /^https:\/\/paypayfleamarket\.yahoo\.co\.jp\/item\/(z[0-9A-Za-z]+)\/?(?:[?#]|$)/;
   const seen = new Set();
   const items = [];
   for (const link of document.querySelectorAll('a[href]')) {
-    const m = form.exec(link.href);
+    const m = itemUrl.exec(link.href);
     if (!m || seen.has(m[1])) continue;
     const cell = link.closest('li') || link;
     const img = cell.querySelector('img');

@@ -1,11 +1,11 @@
 // Items of a Rakuma (fril.jp) search page, in page order (newest first): [{cd, title, url, price, image_url}].
 // Items are found by their links (https://item.fril.jp/<code>); [] while the list is not rendered.
 (() => {
-  const form = /^https:\/\/item\.fril\.jp\/([0-9A-Za-z]+)\/?(?:[?#]|$)/;
+  const itemUrl = /^https:\/\/item\.fril\.jp\/([0-9A-Za-z]+)\/?(?:[?#]|$)/;
   const seen = new Set();
   const items = [];
   for (const link of document.querySelectorAll('a[href]')) {
-    const m = form.exec(link.href);
+    const m = itemUrl.exec(link.href);
     if (!m || seen.has(m[1])) continue;
     const cell = link.closest('li') || link;
     const img = cell.querySelector('img');
