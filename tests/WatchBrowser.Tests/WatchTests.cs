@@ -7,7 +7,7 @@ using WatchBrowser.UI.WatcherSettingForm;
 
 namespace WatchBrowser.Tests
 {
-    /// <summary>The watch jobs: dialogs, watching, notices, the watch list, saving and restoring.</summary>
+    /// <summary>The watch dialogs, watching, notices, the watch list, saving and restoring.</summary>
     public class WatchTests
     {
         internal const string MercariSearch = "https://jp.mercari.com/search?keyword=Switch&order=desc&sort=created_time";

@@ -5,8 +5,8 @@ using WatchBrowser.Model;
 
 namespace WatchBrowser.Tests
 {
-    /// <summary>One test a job, through Form1 started as the program starts it.</summary>
-    public class JobTests
+    /// <summary>Start, the settings tab, tabs and their panes' blank screens, through Form1 started as the program starts it.</summary>
+    public class TabTests
     {
         [Fact]
         public async Task Start_opens_the_watch_list_with_the_saved_settings_and_tabs()

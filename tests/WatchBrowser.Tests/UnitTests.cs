@@ -7,8 +7,8 @@ using WatchBrowser.Model;
 
 namespace WatchBrowser.Tests
 {
-    /// <summary>The rules the jobs rest on, through the program's own classes.</summary>
-    public class RuleTests
+    /// <summary>URL checks, the cipher, JSON, the number box, tab data, WebViewEx and the watch timing, a class or method at a time.</summary>
+    public class UnitTests
     {
         [Theory]
         [InlineData(EnmTabType.Mercari_Search, "https://jp.mercari.com/search?keyword=a&order=desc", true)]
